@@ -209,6 +209,19 @@ public class SoundController : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// 淡出上次播放的声音
+	/// </summary>
+	/// <param name="volumeTo">Volume to.</param>
+	/// <param name="time">Time.</param>
+	public void FadeLastSound(float volumeTo, float time)
+	{
+		if (m_LastSoundUsePlayerIndex >= 0)
+		{
+			StartCoroutine(FadeAudio(volumeTo, time, m_LastSoundUsePlayerIndex));
+		}
+	}
+
 	IEnumerator FadeAudio(float volumeTo, float time, int soundUsePlayerIndex)
 	{
 		m_SoundSources[soundUsePlayerIndex].volume = AudioManager.m_pIns.m_SoundVolume;
