@@ -35,9 +35,9 @@ public class AudioManager : MonoBehaviour
 			return;
 		}
         m_MusicSource.volume = volume;
-        // Only a volume above 0.1 restarts the music; at or below it the volume is applied but
-        // playback is left as it is.
-        if (volume > 0.1)
+        // Only a volume above 0.1 starts music that has stopped; at or below it, or while the music
+        // plays or is paused, the volume is applied but playback is left as it is.
+        if (volume > 0.1 && m_bEnablePlay && !m_MusicSource.isPlaying)
         {
             m_MusicSource.Play();
         }

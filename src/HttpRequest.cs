@@ -40,6 +40,7 @@ public class HttpRequest {
       yield return new WaitForSeconds(yieldWait);
     }
     HandleLogic(player_post, success, fail);
+    player_post.Dispose();
   }
 
   public IEnumerator Get(string url, string param, Action<string> success = null, Action<string> fail = null) {
@@ -49,6 +50,7 @@ public class HttpRequest {
       yield return new WaitForSeconds(yieldWait);
     }
     HandleLogic(player_post, success, fail);
+    player_post.Dispose();
   }
 
   /// <summary>

@@ -72,7 +72,7 @@ public class SoundController : MonoBehaviour
         }
 		// Skipped only when both volumes are zero; with music on and sound volume at zero the clip
 		// still plays, at volume 0.
-		if(AudioManager.m_pIns.m_SoundVolume == 0 && AudioManager.m_pIns.m_MusicVolume == 0)
+		if(AudioManager.m_pIns != null && AudioManager.m_pIns.m_SoundVolume == 0 && AudioManager.m_pIns.m_MusicVolume == 0)
 		{
 			return;
 		}
@@ -224,7 +224,8 @@ public class SoundController : MonoBehaviour
 
 	IEnumerator FadeAudio(float volumeTo, float time, int soundUsePlayerIndex)
 	{
-		m_SoundSources[soundUsePlayerIndex].volume = AudioManager.m_pIns.m_SoundVolume;
+		if (AudioManager.m_pIns != null)
+			m_SoundSources[soundUsePlayerIndex].volume = AudioManager.m_pIns.m_SoundVolume;
         // Linear rate that reaches volumeTo after time seconds: from 1 to 0 over 0.5 s it is -2
         // per second.
         float speed = (volumeTo - m_SoundSources[soundUsePlayerIndex].volume) / (time);

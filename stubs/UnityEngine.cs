@@ -8,6 +8,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -271,9 +272,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static HttpClient s_Client = new HttpClient();
+		CancellationTokenSource m_Cancel = new CancellationTokenSource();
 		volatile bool m_Done;
 		string m_Text;
 		string m_Error;
@@ -292,9 +294,9 @@ namespace UnityEngine
 		{
 			try
 			{
-				HttpResponseMessage response = form == null ? await s_Client.GetAsync(url)
-					: await s_Client.PostAsync(url, new FormUrlEncodedContent(form.m_Fields));
-				m_Text = await response.Content.ReadAsStringAsync();
+				HttpResponseMessage response = form == null ? await s_Client.GetAsync(url, m_Cancel.Token)
+					: await s_Client.PostAsync(url, new FormUrlEncodedContent(form.m_Fields), m_Cancel.Token);
+				m_Text = await response.Content.ReadAsStringAsync(m_Cancel.Token);
 				if (!response.IsSuccessStatusCode)
 					m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
@@ -308,6 +310,12 @@ namespace UnityEngine
 		public bool isDone { get { return m_Done; } }
 		public string text { get { return m_Text; } }
 		public string error { get { return m_Error; } }
+
+		// Aborts a request that is still under way.
+		public void Dispose()
+		{
+			m_Cancel.Cancel();
+		}
 	}
 
 	public struct Vector2

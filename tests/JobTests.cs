@@ -109,6 +109,10 @@ public class JobTests
 		m_Audio.UpdateMusicVolume(0.6f);
 		Assert.Equal(0.6f, m_Audio.m_MusicVolume);
 		Assert.True(m_Theme1.isPlaying);
+		m_Audio.SetPause(false);
+		m_Audio.UpdateMusicVolume(0.8f);
+		Assert.Equal(0.8f, m_Theme1.volume);
+		Assert.False(m_Theme1.isPlaying);
 	}
 
 	[Fact]
