@@ -44,13 +44,13 @@ public class HttpRequest {
   }
 
   public IEnumerator Get(string url, string param, Action<string> success = null, Action<string> fail = null) {
-    WWW player_post = new WWW(url + param);
+    WWW player_get = new WWW(url + param);
     float stop = Time.time + waitTime;
-    while (!player_post.isDone && stop > Time.time) {
+    while (!player_get.isDone && stop > Time.time) {
       yield return new WaitForSeconds(yieldWait);
     }
-    HandleLogic(player_post, success, fail);
-    player_post.Dispose();
+    HandleLogic(player_get, success, fail);
+    player_get.Dispose();
   }
 
   /// <summary>
